@@ -21,22 +21,22 @@ namespace WindowsFormsApp1.Models.Urls
         /// <summary>
         /// 插入成功事件
         /// </summary>
-        public event EventHandler<InsertSucc> InsertSuccEvent;
+        public event EventHandler InsertSuccEvent;
 
         /// <summary>
         /// 插入失败事件
         /// </summary>
-        public event EventHandler<InsertErr> InsertErrorEvent;
+        public event EventHandler InsertErrorEvent;
 
         /// <summary>
         /// 显示进度事件
         /// </summary>
-        public event EventHandler<ShowProces> ShowProcessEvent;
+        public event EventHandler ShowProcessEvent;
 
         /// <summary>
         /// 同步完成事件
         /// </summary>
-        public event EventHandler<Complete> CompleteEvent;
+        public event EventHandler CompleteEvent;
 
         #endregion
 

@@ -30,12 +30,12 @@ namespace WindowsFormsApp1.Models.Urls
         /// <summary>
         /// 插入成功事件
         /// </summary>
-        public event EventHandler<InsertSucc> InsertSuccEvent;
+        public event EventHandler InsertSuccEvent;
 
         /// <summary>
         /// 插入失败事件
         /// </summary>
-        public event EventHandler<InsertErr> InsertErrorEvent;
+        public event EventHandler InsertErrorEvent;
 
         /// <summary>
         /// 完成事件
@@ -45,7 +45,7 @@ namespace WindowsFormsApp1.Models.Urls
         /// <summary>
         /// 进度框显示事件
         /// </summary>
-        public event EventHandler<ShowProces> ShowProcessEvent;
+        public event EventHandler ShowProcessEvent;
 
         /// <summary>
         /// 开始抓取数据(同步发单条数据事件)

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Web;
 using WindowsFormsApp1.Models.Tempory;
-using WindowsFormsApp1.Models.Tempory.gz;
 
 namespace WindowsFormsApp1.Models.Urls
 {

@@ -5,7 +5,6 @@ using System.IO;
 using System.Linq;
 using System.Web;
 using System.Windows.Forms;
-using WindowsFormsApp1.Models.Tempory.gz;
 using WindowsFormsApp1.Models.Tempory;
 
 namespace WindowsFormsApp1.Models.Urls

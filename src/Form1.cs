@@ -1,6 +1,7 @@
 using MySql.Data.MySqlClient;
 using System;
 using System.Collections.Generic;
+using System.Configuration;
 using System.Linq;
 using System.Threading;
 using System.Web;
@@ -213,7 +214,7 @@ namespace WindowsFormsApp1
             if (succ == null || succ.yuan == null)
                 return;
 
-            string url = "http://203.0.113.10:8905/storm/add/"+table+"?force=true";
+            string url = ConfigurationManager.AppSettings["stormAddUrl"]+table+"?force=true";
             // Nothing is posted if conversion to the standard format yields null.
             StandardFormat standardFormat = Froms.ToStandardFormat(succ.yuan);
             if (standardFormat == null)
@@ -255,7 +256,7 @@ namespace WindowsFormsApp1
                     return ;
                 }
             }
-            string url = "http://192.168.1.148:9001/data/submit";
+            string url = ConfigurationManager.AppSettings["submitUrl"];
             journals_article_main journals_Article_ = Froms.ToJournals_article_main(succ.yuan);
             // Blank description and reference are sent as empty strings rather than null.
             if (string.IsNullOrWhiteSpace(journals_Article_.description))

@@ -5,6 +5,7 @@ using Newtonsoft.Json;
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Configuration;
 using System.Data;
 using System.IO;
 using System.IO.Compression;
@@ -552,7 +553,7 @@ namespace WindowsFormsApp1.Models
             journals_article_main result = new journals_article_main();
             // Each record first needs an identifier from the service; an empty reply aborts the
             // conversion with null.
-            result.gui = GetResult("http://203.0.113.10:8905/storm/getgui");
+            result.gui = GetResult(ConfigurationManager.AppSettings["getguiUrl"]);
             if (String.IsNullOrWhiteSpace(result.gui)) return null;
             List<string> authors = new List<string>();
             InsertT(dy.author1, ref authors);

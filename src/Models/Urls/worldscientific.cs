@@ -42,6 +42,10 @@ namespace WindowsFormsApp1.Models.Urls
 
 		public void GetDetailData()
 		{
+			DataYuan yuan = GetYuan(url);
+			if (yuan != null)
+				InsertSuccEvent(this, new InsertSucc { yuan = yuan });
+			CompleteEvent(null, null);
 		}
 
 		/// <summary>

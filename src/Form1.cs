@@ -77,9 +77,12 @@ namespace WindowsFormsApp1
                         WebHtml rule = WebHtmlList.FirstOrDefault(x => x.showStr == url);
                         if (rule != null)
                         {
-                            // These subscriptions go onto the shared rule instance. Each click
-                            // adds another set, so later runs raise every handler once per earlier
-                            // click.
+                            // These subscriptions go onto the shared rule instance. Each handler
+                            // is removed before it is added, so every click leaves one set.
+                            rule.InsertSuccEvent -= Html_InsertEvent;
+                            rule.InsertErrorEvent -= Html_InsertErrorEvent;
+                            rule.ShowProcessEvent -= Html_ShowProcessEvent;
+                            rule.CompleteEvent -= Html_CompleteEvent;
                             rule.InsertSuccEvent += Html_InsertEvent;    //事件
                             rule.InsertErrorEvent += Html_InsertErrorEvent;
                             rule.ShowProcessEvent += Html_ShowProcessEvent;

@@ -57,8 +57,7 @@ async Task Handle(TcpClient client)
             else if (target.StartsWith("http://"))
             {
                 var uri = new Uri(target);
-                bool self = uri.IsLoopback && uri.Port == port;
-                await Respond(stream, self ? Service(method, uri.PathAndQuery, body) : Page(uri.Host, uri.PathAndQuery));
+                await Respond(stream, uri.IsLoopback ? Service(method, uri.PathAndQuery, body) : Page(uri.Host, uri.PathAndQuery));
             }
             else
                 await Respond(stream, Service(method, target, body));
@@ -153,7 +152,7 @@ X509Certificate2 LoadOrMakeCa(string dir)
     if (!File.Exists(cert) || !File.Exists(key))
     {
         using var rsa = RSA.Create(2048);
-        var req = new CertificateRequest("CN=Journal sites stand-in CA", rsa, HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1);
+        var req = new CertificateRequest("CN=Journal sites stand-in CA " + Guid.NewGuid().ToString("N")[..8], rsa, HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1);
         req.CertificateExtensions.Add(new X509BasicConstraintsExtension(true, false, 0, true));
         req.CertificateExtensions.Add(new X509KeyUsageExtension(X509KeyUsageFlags.KeyCertSign | X509KeyUsageFlags.CrlSign, true));
         req.CertificateExtensions.Add(new X509SubjectKeyIdentifierExtension(req.PublicKey, false));

@@ -106,12 +106,13 @@ namespace WindowsFormsApp1.Tests
     public class FormHost : IDisposable
     {
         public readonly Form1 Form;
+        private readonly Thread ui;
 
         public FormHost()
         {
             var loaded = new ManualResetEventSlim();
             Form1 form = null;
-            var ui = new Thread(() =>
+            ui = new Thread(() =>
             {
                 form = new Form1();
                 form.Load += (s, e) => loaded.Set();
@@ -149,7 +150,8 @@ namespace WindowsFormsApp1.Tests
 
         public void Dispose()
         {
-            Form.BeginInvoke(new Action(Form.Close));
+            Form.Invoke(new Action(Form.Close));
+            ui.Join(10000);
         }
     }
 }

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using WindowsFormsApp1.Defines;
 using WindowsFormsApp1.Models;
 using WindowsFormsApp1.Models.Urls;
 using Xunit;

@@ -42,7 +42,7 @@ async Task Handle(TcpClient client)
         try
         {
             Stream stream = client.GetStream();
-            var (method, target, headers, body) = await ReadRequest(stream);
+            var (method, target, body) = await ReadRequest(stream);
             if (method == null) return;
             if (method == "CONNECT")
             {
@@ -50,7 +50,7 @@ async Task Handle(TcpClient client)
                 await Write(stream, "HTTP/1.1 200 Connection established\r\n\r\n");
                 var ssl = new SslStream(stream);
                 await ssl.AuthenticateAsServerAsync(leaves.GetOrAdd(host, MakeLeaf));
-                (method, target, headers, body) = await ReadRequest(ssl);
+                (method, target, body) = await ReadRequest(ssl);
                 if (method != null) await Respond(ssl, Page(host, target));
                 ssl.Dispose();
             }
@@ -109,13 +109,13 @@ async Task Handle(TcpClient client)
     return (404, "not found");
 }
 
-async Task<(string, string, Dictionary<string, string>, string)> ReadRequest(Stream stream)
+async Task<(string, string, string)> ReadRequest(Stream stream)
 {
     var head = new List<byte>();
     var one = new byte[1];
     while (!(head.Count >= 4 && head[^4] == '\r' && head[^3] == '\n' && head[^2] == '\r' && head[^1] == '\n'))
     {
-        if (await stream.ReadAsync(one, 0, 1) == 0) return (null, null, null, null);
+        if (await stream.ReadAsync(one, 0, 1) == 0) return (null, null, null);
         head.Add(one[0]);
     }
     var lines = Encoding.ASCII.GetString(head.ToArray()).Split("\r\n", StringSplitOptions.RemoveEmptyEntries);
@@ -128,7 +128,7 @@ async Task<(string, string, Dictionary<string, string>, string)> ReadRequest(Str
         if (n == 0) break;
         read += n;
     }
-    return (parts[0], parts[1], headers, Encoding.UTF8.GetString(body));
+    return (parts[0], parts[1], Encoding.UTF8.GetString(body));
 }
 
 async Task Respond(Stream stream, (int status, string text) r)

@@ -36,17 +36,25 @@ namespace Ivony.Html
 
         private static INode NodeOf(IHtmlNode node) { return ((HtmlNode)node).Node; }
 
+        private static IEnumerable<IElement> Query(IHtmlNode container, string selector)
+        {
+            return NodeOf(container) is IParentNode node ? node.QuerySelectorAll(selector.Trim()) : Enumerable.Empty<IElement>();
+        }
+
+        private static IEnumerable<IHtmlElement> Wrap(IEnumerable<IElement> elements)
+        {
+            return elements.Select(e => (IHtmlElement)new HtmlNode(e)).ToList();
+        }
+
         /// <summary>The descendant elements that match the selector, in document order.</summary>
         public static IEnumerable<IHtmlElement> Find(this IHtmlNode container, string selector)
         {
-            var node = NodeOf(container) as IParentNode;
-            return node.QuerySelectorAll(selector.Trim()).Select(e => (IHtmlElement)new HtmlNode(e)).ToList();
+            return Wrap(Query(container, selector));
         }
 
         public static IEnumerable<IHtmlElement> Find(this IEnumerable<IHtmlElement> elements, string selector)
         {
-            return elements.SelectMany(e => NodeOf(e) is IParentNode p ? p.QuerySelectorAll(selector.Trim()) : Enumerable.Empty<IElement>())
-                .Distinct().Select(e => (IHtmlElement)new HtmlNode(e)).ToList();
+            return Wrap(elements.SelectMany(e => Query(e, selector)).Distinct());
         }
 
         public static IEnumerable<IHtmlElement> Find(this IHtmlDocument document, string selector, Action<IHtmlElement> action)

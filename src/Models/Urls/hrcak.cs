@@ -224,8 +224,9 @@ namespace WindowsFormsApp1.Models.Urls
                                 yuan.description = desc.Substring(desc.IndexOf("\r\n") + 2).Trim();
 
                                 //主题词
-                                string sub =eles[i + 1].InnerText();
-                                yuan.subject = sub.Substring(sub.IndexOf("\r\n") + 2).Trim();
+                                // The subject is the next paragraph; with the abstract last it stays null.
+                                string sub =eles.ElementAtOrDefault(i + 1)?.InnerText();
+                                yuan.subject = sub?.Substring(sub.IndexOf("\r\n") + 2).Trim();
                             }
                         }
                     }

@@ -113,13 +113,20 @@ namespace WindowsFormsApp1.Tests
             Stub.Page("http://www.metaljournal.com.ua/english-edition/archive/",
                 "<div class='journal-year-pagination'><a href='/english-edition/archive/2015/'>2015</a></div>");
             Stub.Page("http://www.metaljournal.com.ua/english-edition/archive/2015/",
-                "<div class='journal_title'><a href='/issue-2015-7/'>Vol. 7, No. 12</a></div>");
+                "<div class='journal_title'><a href='/issue-2015-7/'>Vol. 7, No. 12</a></div>" +
+                "<div class='journal_title'><a href='/issue-2015-8/'>Vol. 8, November</a></div>");
             Stub.Page("http://www.metaljournal.com.ua/issue-2015-7/",
                 "<div id='js_container'><p><strong>Rolling Mills </strong><em>A. Smith, B. Jones</em>" +
                 "<a href='http://www.metaljournal.com.ua/abs1/'>Abstract</a><a href='http://www.metaljournal.com.ua/a1.pdf'>PDF</a></p></div>");
             Stub.Page("http://www.metaljournal.com.ua/abs1/", "<div class='content'><p>Abstract</p><p>Hot rolling.</p></div>");
+            // An issue without a number, whose abstract page has nothing after its "Abstract" paragraph.
+            Stub.Page("http://www.metaljournal.com.ua/issue-2015-8/",
+                "<div id='js_container'><p><strong>Casting</strong><a href='http://www.metaljournal.com.ua/abs2/'>Abstract</a><a href='http://www.metaljournal.com.ua/a2.pdf'>PDF</a></p></div>");
+            Stub.Page("http://www.metaljournal.com.ua/abs2/", "<div class='content'><p>Abstract</p></div>");
             var run = new RuleRun(new metaljournal());
-            var y = Assert.Single(run.Records);
+            Assert.Equal(2, run.Records.Count);
+            Assert.Equal(("Casting", null, "8", null), (run.Records[1].title, run.Records[1].description, run.Records[1].vol, run.Records[1].issue));
+            var y = run.Records[0];
             Assert.Equal(("Rolling Mills", "A. Smith", "B. Jones"), (y.title, y.author1, y.author2));
             Assert.Equal(("Hot rolling.", "http://www.metaljournal.com.ua/a1.pdf"), (y.description, y.source));
             Assert.Equal((2015, "7", "12"), (y.year, y.vol, y.issue));
@@ -159,7 +166,8 @@ namespace WindowsFormsApp1.Tests
                 "<p>Original scientific paper</p><p>Drilling Fluids</p><p><strong>Ana Horvat</strong> ; <strong>Ivo Ivic</strong></p>" +
                 "<p class='al-j'>Abstract<br>Mud weight.</p><p>Keywords<br>mining; drilling</p></td></tr></table>";
             Stub.Page("https://hrcak.srce.hr/issue1", article);
-            Stub.Page("https://hrcak.srce.hr/issue2", article);
+            // The second issue's abstract is its last paragraph: no subject follows it.
+            Stub.Page("https://hrcak.srce.hr/issue2", article.Replace("<p>Keywords<br>mining; drilling</p>", ""));
             lock (Stub.Requested) Stub.Requested.Clear();
             var run = new RuleRun(new hrcak());
             Assert.Equal(2, run.Records.Count);
@@ -168,6 +176,7 @@ namespace WindowsFormsApp1.Tests
             Assert.Equal(("Mud weight.", "mining; drilling"), (y.description, y.subject));
             Assert.Equal(("30", "2", 2015, 6), (y.vol, y.issue, y.year, y.month));
             Assert.Equal("https://hrcak.srce.hr/file/1", y.source);
+            Assert.Equal(("Mud weight.", null), (run.Records[1].description, run.Records[1].subject));
             Assert.DoesNotContain("hrcak.srce.hr/y23", Stub.Requested);
             Assert.Equal(1, run.Completed);
         }

@@ -191,8 +191,8 @@ namespace WindowsFormsApp1.Models.Urls
                     for (int i = 0; i < plist.Count; i++)
                     {
                         // The abstract is the paragraph right after the first one that mentions
-                        // "abstract".
-                        if (plist[i].InnerText().ToLower().Contains("abstract"))
+                        // "abstract"; a last paragraph that mentions it has none after it.
+                        if (plist[i].InnerText().ToLower().Contains("abstract") && i + 1 < plist.Count)
                         {
                             return plist[i + 1].InnerText();
                         }
@@ -213,16 +213,16 @@ namespace WindowsFormsApp1.Models.Urls
                 {
                     string str = x.Item1;
                     // Link text is split on commas, spaces and periods; the token after a "vol"
-                    // word gives the volume and the token after a "no" word gives the issue
-                    // number.
+                    // word gives the volume and the token after the word "no" gives the issue
+                    // number. A label as the last token gives null.
                     List<string> slist = str.Split(new string[] { ",", " ", "." }, StringSplitOptions.RemoveEmptyEntries).ToList();
                     string vol = null, issue = null;
                     for (int i = 0; i < slist.Count; i++)
                     {
                         if (slist[i].Trim().ToLower().Contains("vol"))
-                            vol = slist[i + 1].Trim();
-                        else if (slist[i].Trim().ToLower().Contains("no"))
-                            issue = slist[i + 1].Trim();
+                            vol = slist.ElementAtOrDefault(i + 1)?.Trim();
+                        else if (Regex.IsMatch(slist[i].Trim().ToLower(), @"^no\b"))
+                            issue = slist.ElementAtOrDefault(i + 1)?.Trim();
                     }
                     // The year comes from the year page's link text, not from the issue text.
                     year_issue_vol yivi = new year_issue_vol(year, issue, vol);

@@ -257,13 +257,17 @@ namespace WindowsFormsApp1.Tests
                 "<div id='author-group'><a><span class='text given-name'>John</span> <span class='text surname'>Smith</span></a></div>" +
                 "<div id='aep-abstract-sec-id5'>Shear tests.</div><div id='doi-link'><a>https://doi.org/10.1016/0148-9062(96)00001-1</a></div>");
             Form1.allMd5Dic = new Dictionary<string, int> { { Froms.GetMd5("https://www.sciencedirect.com/science/article/pii/A2"), 0 } };
-            var run = new RuleRun(new sciencedirect());
+            var task = System.Threading.Tasks.Task.Run(() => new RuleRun(new sciencedirect()));
+            Assert.True(task.Wait(60000), "the retries did not end");
+            var run = task.Result;
             var y = Assert.Single(run.Records);
             Assert.Equal(("Rock Joints", "JohnSmith", "Shear tests."), (y.title, y.author1, y.description));
             Assert.Equal(("ISSN 0148-9062", "DOI 0148-9062(96)00001-1"), (y.special_no, y.identifier));
             Assert.Equal(("33", "8", "december 1996", 12, 1996), (y.vol, y.issue, y.publish_time, y.month, y.year));
-            Assert.Contains("经排重", Assert.Single(run.Errors).reason);
-            Assert.Equal(2, run.Progress.Last().NowSum);
+            // The known article is saved to an err file in the folder, retried once and skipped again.
+            Assert.Equal(2, run.Errors.Count(e => e.reason.Contains("经排重")));
+            Assert.Equal("/science/article/pii/A2", File.ReadAllText(Assert.Single(Directory.GetFiles(dir, "err*.txt"))));
+            Assert.Equal((1, 1), (run.Progress.Last().sum, run.Progress.Last().NowSum));
             Assert.Equal(1, run.Completed);
         }
     }

@@ -97,10 +97,15 @@ namespace WindowsFormsApp1.Models.Urls
 					// articles across all files and is never reset per file.
 					ShowProcessEvent(this, new ShowProces { sum = dires.Count, nowNum = gr, NowSum = zi });
 				});
+				errorList.AddRange(errlist);
 			});
 
-			while (errorList.Count > 0)
+			// Failed paths are saved to an err file in dir and retried, for as long as a pass
+			// leaves fewer of them than the pass before.
+			int lastCount = int.MaxValue;
+			while (errorList.Count > 0 && errorList.Count < lastCount)
 			{
+				lastCount = errorList.Count;
 				string errPath = Path.Combine(dir, "err" + DateTime.Now.ToString("yyyyMMddHHmmss") + ".txt");
 				File.WriteAllText(errPath, string.Join("\t", errorList));
 				errorList.Clear();
@@ -112,7 +117,7 @@ namespace WindowsFormsApp1.Models.Urls
 				{
 					string returnUrl = doDetail(x);
 
-					errorList.Add(x);
+					if (returnUrl != null) errorList.Add(x);
 					xx++;
 					ShowProcessEvent(this, new ShowProces { sum = errurl.Count, NowSum = xx });
 				});

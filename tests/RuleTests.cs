@@ -249,7 +249,9 @@ namespace WindowsFormsApp1.Tests
             string dir = @"C:\Users\Administrator\Desktop\caiji\sciencedirect";
             if (Directory.Exists(dir)) Directory.Delete(dir, true);
             Directory.CreateDirectory(dir);
-            File.WriteAllText(Path.Combine(dir, "list.txt"), "/science/article/pii/A1\t/science/article/pii/A2\t");
+            File.WriteAllText(Path.Combine(dir, "list.txt"), "/science/article/pii/A1\t/science/article/pii/A2\t/science/article/pii/A3\t");
+            // A3 is an interstitial page with none of the article's elements.
+            Stub.Page("https://www.sciencedirect.com/science/article/pii/A3", "<html><body><p>Please wait</p></body></html>");
             Stub.Page("https://www.sciencedirect.com/science/article/pii/A1",
                 "<h2 id='publication-title'><a>International Journal of Rock Mechanics and Mining Sciences &amp; Geomechanics Abstracts</a></h2>" +
                 "<div class='publication-volume'><span class='size-m'>Volume 33, Issue 8, December 1996, Pages 1-10</span></div>" +
@@ -264,10 +266,11 @@ namespace WindowsFormsApp1.Tests
             Assert.Equal(("Rock Joints", "JohnSmith", "Shear tests."), (y.title, y.author1, y.description));
             Assert.Equal(("ISSN 0148-9062", "DOI 0148-9062(96)00001-1"), (y.special_no, y.identifier));
             Assert.Equal(("33", "8", "december 1996", 12, 1996), (y.vol, y.issue, y.publish_time, y.month, y.year));
-            // The known article is saved to an err file in the folder, retried once and skipped again.
+            // The known article and the empty page are saved to an err file in the folder, retried once and fail again.
             Assert.Equal(2, run.Errors.Count(e => e.reason.Contains("经排重")));
-            Assert.Equal("/science/article/pii/A2", File.ReadAllText(Assert.Single(Directory.GetFiles(dir, "err*.txt"))));
-            Assert.Equal((1, 1), (run.Progress.Last().sum, run.Progress.Last().NowSum));
+            Assert.Equal(2, run.Errors.Count(e => e.reason == "没有任何数据"));
+            Assert.Equal("/science/article/pii/A2\t/science/article/pii/A3", File.ReadAllText(Assert.Single(Directory.GetFiles(dir, "err*.txt"))));
+            Assert.Equal((2, 2), (run.Progress.Last().sum, run.Progress.Last().NowSum));
             Assert.Equal(1, run.Completed);
         }
     }

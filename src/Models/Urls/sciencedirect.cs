@@ -222,9 +222,9 @@ namespace WindowsFormsApp1.Models.Urls
 
 			// 作者
 			var authors = doc.Find("div#author-group a").ToList();
-			// ToList never returns null, so yuan is always created here even with no author links.
-			// Only the first three authors are kept.
-			if (authors != null)
+			// yuan is created here only when there are author links. Only the first three authors
+			// are kept.
+			if (authors != null && authors.Count > 0)
 			{
 				if (yuan == null)
 					yuan = new DataYuan();

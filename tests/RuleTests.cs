@@ -216,9 +216,10 @@ namespace WindowsFormsApp1.Tests
                 "<table><tr><td><table>" +
                 "<tr><td>Title One</td><td>p. 3</td></tr><tr><td><em>John Doe</em></td></tr><tr><td><img src='x.gif'></td></tr>" +
                 "<tr><td>Notes</td></tr><tr><td>p. 10</td><td>Jane Roe</td><td>x</td></tr><tr><td><img src='x.gif'></td></tr>" +
+                "<tr><td>Last Title</td><td>p. 20</td></tr><tr><td><em>Ann Poe</em></td></tr>" +
                 "</table></td></tr></table>"));
             var run = new RuleRun(new mineralogicalrecord());
-            Assert.Equal(new[] { ("Title One", "John Doe"), ("Notes p. 10", "Jane Roe") }, run.Records.Select(y => (y.title, y.author1)));
+            Assert.Equal(new[] { ("Title One", "John Doe"), ("Notes p. 10", "Jane Roe"), ("Last Title", "Ann Poe") }, run.Records.Select(y => (y.title, y.author1)));
             Assert.All(run.Records, y => Assert.Equal(("2", "1", 1971, 1, "January 1971"), (y.vol, y.issue, y.year, y.month, y.publish_time)));
             Assert.Equal(1, run.Completed);
         }

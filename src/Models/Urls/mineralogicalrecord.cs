@@ -294,11 +294,12 @@ namespace WindowsFormsApp1.Models.Urls
                         }
                         else
                         {
-                            // A trailing group after the last image is never added.
                             if (trgroup.Count > 1) titleAuthorList.Add(trgroup);
                             trgroup = new List<IHtmlElement>();
                         }
                     }
+                    // A trailing group after the last image counts as well.
+                    if (trgroup.Count > 1) titleAuthorList.Add(trgroup);
                 }
             }
             catch

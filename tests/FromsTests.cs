@@ -59,6 +59,8 @@ namespace WindowsFormsApp1.Tests
         {
             Assert.Equal(System.Tuple.Create("12", "3"), Froms.GetVol_IssueFromStr("Vol 12 No 3"));
             Assert.Null(Froms.GetVol_IssueFromStr(" "));
+            Assert.Null(Froms.GetVol_IssueFromStr("Issue 3 Vol"));
+            Assert.Equal(System.Tuple.Create("12", "3"), Froms.GetVol_IssueFromStr("Vol 12 November 2019 No. 3"));
             Assert.Equal(9, Froms.GetMonthFromStr(" 15 SEPTEMBER 2019"));
             Assert.Equal(0, Froms.GetMonthFromStr("2019"));
             Assert.Equal(2019, Froms.GetYearFromStr("May 2019 (3)"));

@@ -242,10 +242,10 @@ namespace WindowsFormsApp1.Models
                 else
                 {
                     string tem = strArr[i].Trim().ToLower();
-                    // The value is the next token; a label as the last token throws on the index.
-                    // Any token containing "no" counts as an issue label.
-                    if (tem.Contains("vol")) vol = strArr[i + 1].Trim();
-                    else if (tem.Contains("iss") || tem.Contains("no")) issue = strArr[i + 1].Trim();
+                    // The value is the next token; a label as the last token gives null. Only the
+                    // word "no" (as in "No." or "No:"), not words such as "November", labels an issue.
+                    if (tem.Contains("vol")) vol = strArr.ElementAtOrDefault(i + 1)?.Trim();
+                    else if (tem.Contains("iss") || Regex.IsMatch(tem, @"^no\b")) issue = strArr.ElementAtOrDefault(i + 1)?.Trim();
                     else continue;
                 }
             }

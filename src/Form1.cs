@@ -383,9 +383,10 @@ namespace WindowsFormsApp1
                 }
                 else
                     MessageBox.Show("没有继承IWebWebbrower接口");
+                // The flag is cleared when the top document completes, not a frame, which ends the
+                // wait loop.
+                loading = false;
             }
-            // The flag is cleared on every completion, frames included, which ends the wait loop.
-            loading = false;
         }
         #endregion
 

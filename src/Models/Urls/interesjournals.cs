@@ -194,23 +194,23 @@ namespace WindowsFormsApp1.Models.Urls
             if (pubE != null && pubE.Count() > 0)
             {
                 // Takes the text after the last period of the first paragraph, so "Published by X.
-                // Y Press" gives "Y Press".
-                yuan.publisher = pubE.First().InnerText().Split(new char[] { '.' }, StringSplitOptions.RemoveEmptyEntries).LastOrDefault().Trim();
+                // Y Press" gives "Y Press"; a paragraph of periods alone gives null.
+                yuan.publisher = pubE.First().InnerText().Split(new char[] { '.' }, StringSplitOptions.RemoveEmptyEntries).LastOrDefault()?.Trim();
             }
             IEnumerable<IHtmlElement> volE = doc.Find("div[class='col-12 col-sm-9 text-justify'] h2");
             if (volE != null && volE.Count() > 0)
             {
                 // Splits the heading on commas, brackets and spaces, so "Volume 3, Issue 2 (2014)"
                 // gives Volume, 3, Issue, 2, 2014; the token after a "vol" or "iss" word is taken
-                // as its value.
+                // as its value, and null when that word is the last token.
                 List<string> volarrs = volE.First().InnerText().Split(new string[] { ",", "(", ")", " " }, StringSplitOptions.RemoveEmptyEntries).ToList();
                 for (int i = 0; i < volarrs.Count; i++)
                 {
                     string volstr = volarrs[i].ToLower();
                     if (volstr.Contains("vol"))
-                        yuan.vol = volarrs[i + 1];
+                        yuan.vol = volarrs.ElementAtOrDefault(i + 1);
                     else if (volstr.Contains("iss"))
-                        yuan.issue = volarrs[i + 1];
+                        yuan.issue = volarrs.ElementAtOrDefault(i + 1);
                 }
                 int year = 0;
                 // The year is the last token only when it parses as a whole number; otherwise year

@@ -153,10 +153,11 @@ namespace WindowsFormsApp1.Models.Urls
                         for (int i = 0; i < volList.Count; i++)
                         {
                             string s1 = volList[i].Trim().ToLower();
+                            // A label as the last token gives null.
                             if (s1.IndexOf("vol") > -1)
-                                vol = volList[i + 1];
+                                vol = volList.ElementAtOrDefault(i + 1);
                             else if (s1.IndexOf("issue") > -1)
-                                issue = volList[i + 1];
+                                issue = volList.ElementAtOrDefault(i + 1);
                             else
                             {
                                 if (s1.StartsWith("(") && s1.EndsWith(")"))

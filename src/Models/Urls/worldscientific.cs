@@ -86,16 +86,16 @@ namespace WindowsFormsApp1.Models.Urls
 				string yvi = cu_node.InnerText();
 				var res1 = yvi.Split(new[] { "," }, StringSplitOptions.RemoveEmptyEntries).ToList();
 				// The group text must split into exactly three comma parts, and the third,
-				// trimmed, becomes publish_time.
+				// trimmed, becomes publish_time. Without a volume and issue both stay null.
 				if (res1.Count == 3)
 				{
 					res = new year_issue_vol();
 					var r2 = Froms.GetVol_IssueFromStr(yvi);
 
 					//卷
-					res.vol = r2.Item1;
+					res.vol = r2?.Item1;
 					//期
-					res.issue = r2.Item2;
+					res.issue = r2?.Item2;
 					//年份
 					res.year = Froms.GetYearFromStr(yvi);
 					//月份

@@ -129,7 +129,7 @@ namespace WindowsFormsApp1.Models.Urls
 			var dest = Froms.GetFirstIHtmlElement(doc.Find("div.main_block div.internal_block div:nth-child(3)"))?.InnerText();
 			string keyWord ="ABSTRACT";
 			if (!string.IsNullOrWhiteSpace(dest) && dest.Contains(keyWord))
-				yuan.description = dest.Substring(dest.IndexOf(keyWord)+keyWord.Length+1).Trim();
+				yuan.description = dest.Substring(Math.Min(dest.IndexOf(keyWord)+keyWord.Length+1, dest.Length)).Trim();
 
 			return yuan;
 		}

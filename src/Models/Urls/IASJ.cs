@@ -57,7 +57,7 @@ namespace WindowsFormsApp1.Models.Urls
             // collected, sum is the running article count, not the year count.
             ShowProcessEvent(this, new ShowProces() { NowSum = 0, sum = 0 });
             //获取网年份网址集合            
-            List<string> yearlist = GetYearLis(this.url); 
+            List<string> yearlist = GetYearLis(url); 
 
 
             List<string> DetailList = new List<string>();
@@ -258,8 +258,8 @@ namespace WindowsFormsApp1.Models.Urls
         public List<string> GetYearLis(string url)
         {
             List<string> yearList = new List<string>();
-            // Any failure, including a null page or a parse error, is swallowed, and whatever was
-            // collected so far is returned, possibly an empty list.
+            // Any failure, including a null page or a parse error, raises InsertErrorEvent for the
+            // archive url, and whatever was collected so far is returned, possibly an empty list.
             try
             {
                 string html = Froms.GethtmlStr(url);
@@ -285,7 +285,10 @@ namespace WindowsFormsApp1.Models.Urls
 
                 htmlDocument.ClearNodes();
             }
-            catch { }
+            catch (Exception e)
+            {
+                InsertErrorEvent(this, new InsertErr { url = url, reason = e.Message });
+            }
             return yearList;
         }
     }

@@ -112,7 +112,7 @@ namespace WindowsFormsApp1.Models.Urls
                         }
                         else
                         {
-                            MessageBox.Show("有毛病");
+                            InsertErrorEvent(this, new InsertErr { url = url2, reason = "有毛病" });
                         }
                         // The counter rises for failed pages too, so progress keeps moving when a
                         // page fails.
@@ -219,14 +219,14 @@ namespace WindowsFormsApp1.Models.Urls
                                 //摘要
                                 string desc = pi.InnerText();                             
                                 // The text before the first CRLF, taken as the label line, is
-                                // dropped. If no CRLF is present, IndexOf returns -1, the +2 makes
-                                // the start index 1, and only the first character is lost.
-                                yuan.description = desc.Substring(desc.IndexOf("\r\n") + 2).Trim();
+                                // dropped; Trim removes the LF left by the +1. If no CRLF is
+                                // present, IndexOf returns -1 and the whole text is kept.
+                                yuan.description = desc.Substring(desc.IndexOf("\r\n") + 1).Trim();
 
                                 //主题词
                                 // The subject is the next paragraph; with the abstract last it stays null.
                                 string sub =eles.ElementAtOrDefault(i + 1)?.InnerText();
-                                yuan.subject = sub?.Substring(sub.IndexOf("\r\n") + 2).Trim();
+                                yuan.subject = sub?.Substring(sub.IndexOf("\r\n") + 1).Trim();
                             }
                         }
                     }

@@ -109,7 +109,7 @@ namespace WindowsFormsApp1.Models.Urls
                 List<string> sources = GetSources(table);
                 List<Models.Tempory.TitleAuthors> titleAuthors = GettitleAuthors(table);
                 // A count mismatch means the positional pairing would attach titles to the wrong
-                // links, so no records are produced for that page.
+                // links, so no records are produced for that page and it is reported.
                 if (sources.Count == titleAuthors.Count)
                 {
                     for (int i = 0; i < sources.Count; i++)
@@ -130,7 +130,7 @@ namespace WindowsFormsApp1.Models.Urls
                 }
                 else
                 {
-                    System.Windows.Forms.MessageBox.Show("Test");
+                    InsertErrorEvent(this, new InsertErr { url = uu.Item2, reason = $"链接数{sources.Count}与标题数{titleAuthors.Count}不符" });
                 }
             }
             return yuans;

@@ -264,7 +264,7 @@ namespace WindowsFormsApp1.Tests
             Assert.True(task.Wait(60000), "the retries did not end");
             var run = task.Result;
             var y = Assert.Single(run.Records);
-            Assert.Equal(("Rock Joints", "JohnSmith", "Shear tests."), (y.title, y.author1, y.description));
+            Assert.Equal(("Rock Joints", "John Smith", "Shear tests."), (y.title, y.author1, y.description));
             Assert.Equal(("ISSN 0148-9062", "DOI 0148-9062(96)00001-1"), (y.special_no, y.identifier));
             Assert.Equal(("33", "8", "december 1996", 12, 1996), (y.vol, y.issue, y.publish_time, y.month, y.year));
             // The known article and the empty page are saved to an err file in the folder, retried once and fail again.

@@ -154,10 +154,15 @@ namespace WindowsFormsApp1.Models.Urls
 			}
 			catch (Exception ex)
 			{
+				InsertErrorEvent(this, new InsertErr { url = url, reason = ex.Message });
 				return detailUrl;
 			}
 
-			if (doc == null) return detailUrl;
+			if (doc == null)
+			{
+				InsertErrorEvent(this, new InsertErr { url = url, reason = "源代码获取失败" });
+				return detailUrl;
+			}
 
 			// yuan is created only once some field is found, so a page that yields nothing ends in
 			// the error branch.
@@ -295,7 +300,7 @@ namespace WindowsFormsApp1.Models.Urls
 			if (surEl != null)
 				surname = surEl.InnerText().Replace("\"", "");
 
-			return givenname + surname;
+			return (givenname + " " + surname).Trim();
 		}
 
 		//解析单一年份下的url

@@ -21,7 +21,7 @@ namespace WindowsFormsApp1
         #region model
         private static List<WebHtml> WebHtmlList = new List<WebHtml>();
         private static List<IWebWebbrower> IWebWebbrowerList = new List<IWebWebbrower>();
-        private static List<string> webBrowersUrls = new List<string>();
+        private static List<string> webBrowserUrls = new List<string>();
         public Form1()
         {
             InitializeComponent();
@@ -270,8 +270,8 @@ namespace WindowsFormsApp1
             string postResult = Froms.PostResult(data, url);
             // Only a response with flag true and object "ok", compared case-insensitively, counts
             // as saved. Unparsable responses count as failures.
-            bool succc = CheckSaveResult(postResult);
-            if (!succc)
+            bool saved = CheckSaveResult(postResult);
+            if (!saved)
                 Html_InsertErrorEvent(arg1, new InsertErr { reason = postResult, url = succ.yuan.ref_page ,yuan = succ.yuan});
             else//往列表里面添加
             {
@@ -343,7 +343,7 @@ namespace WindowsFormsApp1
            List<string> urls= Froms.GetUrlsFromTxt(iWebbrower.hrefsYearPath,"\t");
             if (urls == null)
                 return;
-            webBrowersUrls.Clear();
+            webBrowserUrls.Clear();
             // Both handlers are removed before one is added, so exactly one DocumentCompleted
             // handler is active.
             webBrowser1.DocumentCompleted -= WebBrowser1_DocumentCompleted;
@@ -362,7 +362,7 @@ namespace WindowsFormsApp1
                 }
             }
             // All collected month urls are written tab-separated, overwriting the target path.
-            Froms.WriteTxt(iWebbrower.hrefsMonthPath, string.Join("\t",webBrowersUrls));
+            Froms.WriteTxt(iWebbrower.hrefsMonthPath, string.Join("\t",webBrowserUrls));
             MessageBox.Show("(month)OK!");
         }
 
@@ -378,7 +378,7 @@ namespace WindowsFormsApp1
                 {
                     List<string> hrefs = iWebbrower.GetMonthHrefs(web);
                     if (hrefs != null && hrefs.Count > 0)
-                        webBrowersUrls.AddRange(hrefs);
+                        webBrowserUrls.AddRange(hrefs);
 
                 }
                 else

@@ -57,7 +57,7 @@ namespace WindowsFormsApp1.Models.Urls
             // collected, sum is the running article count, not the year count.
             ShowProcessEvent(this, new ShowProces() { NowSum = 0, sum = 0 });
             //获取网年份网址集合            
-            List<string> yearlist = GetYearLis(url); 
+            List<string> yearlist = GetYearList(url); 
 
 
             List<string> DetailList = new List<string>();
@@ -68,7 +68,7 @@ namespace WindowsFormsApp1.Models.Urls
             {
                 yearlist.ForEach(year =>
                 {
-                    List<string> details = GetailList(year);
+                    List<string> details = GetDetailList(year);
                     if (details.Count > 0)
                         DetailList.AddRange(details);
                     //显示进度展示内容
@@ -130,7 +130,7 @@ namespace WindowsFormsApp1.Models.Urls
                             {
                                 enums.ForEach(st =>
                                 {
-                                    string nmae = st.InnerText().Trim().ToLower();
+                                    string name = st.InnerText().Trim().ToLower();
                                     // The value of each label is the node right after the strong
                                     // tag. Colons, both ASCII and full-width, are removed. For
                                     // example, "ISSN" followed by ": 1234" gives special_no "ISSN
@@ -139,26 +139,26 @@ namespace WindowsFormsApp1.Models.Urls
                                     val = val.Replace(":", "").Replace("：", "");
                                     // Any label ending in "sn" (ISSN, EISSN) writes to the same
                                     // field, so the last such label wins.
-                                    if (nmae.EndsWith("sn"))
+                                    if (name.EndsWith("sn"))
                                     {
-                                        yuan.special_no = $"{nmae.ToUpper()}{ val}";
+                                        yuan.special_no = $"{name.ToUpper()}{ val}";
                                     }
-                                    else if (nmae == "year")
+                                    else if (name == "year")
                                     {
                                         int year = -1;
                                         // A year that does not parse leaves yuan.year unchanged.
                                         if (int.TryParse(val, out year))
                                             yuan.year = year;
                                     }
-                                    else if (nmae.StartsWith("vol"))
+                                    else if (name.StartsWith("vol"))
                                     {
                                         yuan.vol = val;
                                     }
-                                    else if (nmae == "issue")
+                                    else if (name == "issue")
                                     {
                                         yuan.issue = val;
                                     }
-                                    else if (nmae.StartsWith("publisher"))
+                                    else if (name.StartsWith("publisher"))
                                     {
                                         yuan.publisher = Froms.GetEng(val);
                                     }
@@ -227,7 +227,7 @@ namespace WindowsFormsApp1.Models.Urls
             }
         }
 
-        private List<string> GetailList(string yearUrl)
+        private List<string> GetDetailList(string yearUrl)
         {
             List<string> detailList = new List<string>();
             //进入明细网址获取数据
@@ -255,7 +255,7 @@ namespace WindowsFormsApp1.Models.Urls
         /// <summary>
         /// 获取年-http://rootUrl+/iasj?func=issues&jId=225&uiLanguage=en
         /// </summary>
-        public List<string> GetYearLis(string url)
+        public List<string> GetYearList(string url)
         {
             List<string> yearList = new List<string>();
             // Any failure, including a null page or a parse error, raises InsertErrorEvent for the

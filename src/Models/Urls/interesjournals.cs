@@ -132,13 +132,13 @@ namespace WindowsFormsApp1.Models.Urls
                     {
                         // Authors are split on " and " and on commas, with no trimming; "A, B and
                         // C" gives "A", " B" and "C". Names past the third are dropped.
-                        List<string> auhorlist = authorE.First().InnerText().Split(new string[] { " and ", "," }, StringSplitOptions.RemoveEmptyEntries).ToList();
-                        if (auhorlist.Count > 0)
-                            dy.author1 = auhorlist[0];
-                        if (auhorlist.Count > 1)
-                            dy.author2 = auhorlist[1];
-                        if (auhorlist.Count > 2)
-                            dy.author3 = auhorlist[2];
+                        List<string> authorList = authorE.First().InnerText().Split(new string[] { " and ", "," }, StringSplitOptions.RemoveEmptyEntries).ToList();
+                        if (authorList.Count > 0)
+                            dy.author1 = authorList[0];
+                        if (authorList.Count > 1)
+                            dy.author2 = authorList[1];
+                        if (authorList.Count > 2)
+                            dy.author3 = authorList[2];
                     }
 
                     //处理source、description

@@ -97,18 +97,18 @@ namespace WindowsFormsApp1.Models.Urls
                             {
                                 // The count of 3 caps the split, so any authors past the second
                                 // stay inside the third entry.
-                                List<string> auhors = authorE.First().InnerText().Split(new string[] { " and ", "," }, 3, StringSplitOptions.RemoveEmptyEntries).ToList();
-                                int count = auhors.Count;
+                                List<string> authors = authorE.First().InnerText().Split(new string[] { " and ", "," }, 3, StringSplitOptions.RemoveEmptyEntries).ToList();
+                                int count = authors.Count;
                                 if (count > 0)
                                 {
                                     if (dataYuan == null)
                                         dataYuan = new DataYuan();
-                                    dataYuan.author1 = auhors[0].Trim();
+                                    dataYuan.author1 = authors[0].Trim();
                                 }
                                 if (count > 1)
-                                    dataYuan.author2 = auhors[1].Trim();
+                                    dataYuan.author2 = authors[1].Trim();
                                 if (count > 2)
-                                    dataYuan.author3 = auhors[2].Trim();
+                                    dataYuan.author3 = authors[2].Trim();
                             }
                         }
                         if (dataYuan != null)

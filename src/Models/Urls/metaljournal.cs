@@ -163,7 +163,7 @@ namespace WindowsFormsApp1.Models.Urls
                         if (yuanb == null)
                             yuanb = new DataYuan();
                         string desurl = alist.First().Attribute("href").Value();
-                        yuanb.description = GetDescritipn(desurl);//描述
+                        yuanb.description = GetDescription(desurl);//描述
                     }
                     if (alist.LastOrDefault() != null)
                     {
@@ -179,7 +179,7 @@ namespace WindowsFormsApp1.Models.Urls
             return yuans;
         }
         /*获取描述*/
-        string GetDescritipn(string abs)
+        string GetDescription(string abs)
         {
             IHtmlDocument absdoc = Froms.GetHtmlDocument(abs);
             if (absdoc != null)

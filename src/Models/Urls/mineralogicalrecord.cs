@@ -158,7 +158,7 @@ namespace WindowsFormsApp1.Models.Urls
                 List<TitleAuthors> tas = null;
                 try
                 {
-                    groupList = GetTitltAuthorElement(doc);
+                    groupList = GetTitleAuthorElement(doc);
                     tas = GetTitleAuthors(groupList);
                 }
                 catch (Exception e)
@@ -251,7 +251,7 @@ namespace WindowsFormsApp1.Models.Urls
                     else
                     {
                         var tArt = ll[0];
-                        // Needs at least two rows; GetTitltAuthorElement only emits groups of two
+                        // Needs at least two rows; GetTitleAuthorElement only emits groups of two
                         // or more.
                         var aArt = ll[1];
                         var title = tArt.Find("td").GetFirstIHtmlElement().InnerText();
@@ -272,7 +272,7 @@ namespace WindowsFormsApp1.Models.Urls
         /// <summary>
         /// Rows between image rows form one group; a group of one row is dropped.
         /// </summary>
-        private List<List<IHtmlElement>> GetTitltAuthorElement(IHtmlDocument doc)
+        private List<List<IHtmlElement>> GetTitleAuthorElement(IHtmlDocument doc)
         {
             List<List<IHtmlElement>> titleAuthorList = new List<List<IHtmlElement>>();
             try

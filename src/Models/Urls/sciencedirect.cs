@@ -325,19 +325,19 @@ namespace WindowsFormsApp1.Models.Urls
 
 			if (pageTitle != null)
 			{
-				var ttt = pageTitle.InnerText().Trim().Split(new[] { " " }, StringSplitOptions.RemoveEmptyEntries).ToList();
-				if (ttt.Count == 4)
+				var pageParts = pageTitle.InnerText().Trim().Split(new[] { " " }, StringSplitOptions.RemoveEmptyEntries).ToList();
+				if (pageParts.Count == 4)
 				{
-					int test1 = 0;
-					int test2 = 0;
-					if (int.TryParse(ttt[1], out test1))
+					int currentPage = 0;
+					int pageCount = 0;
+					if (int.TryParse(pageParts[1], out currentPage))
 					{
-						if (int.TryParse(ttt[3], out test2))
+						if (int.TryParse(pageParts[3], out pageCount))
 						{
-							if (test1 < test2)
+							if (currentPage < pageCount)
 							{
 								volUrl = volUrl.Split('?')[0];
-								volUrl += "?page-size=100&page=" + (test1 + 1);
+								volUrl += "?page-size=100&page=" + (currentPage + 1);
 								var res = GetDetails(volUrl);
 								if (res != null && res.Count > 0)
 									detailUrls.AddRange(res);

@@ -222,7 +222,7 @@ namespace WindowsFormsApp1.Models
         /// <param name="Str"></param>
         /// <param name="sepe"></param>
         /// <returns> Tuple.Item1 vol  Tuple.Item2 issue </returns>
-        public static System.Tuple<string, string> GetVol_IssueFromStr(this string Str, params string[] sepes)
+        public static Tuple<string, string> GetVol_IssueFromStr(this string Str, params string[] sepes)
         {
             // Returns null unless both vol and issue are found.
             if (String.IsNullOrWhiteSpace(Str)) return null;
@@ -237,7 +237,7 @@ namespace WindowsFormsApp1.Models
                 // is the last token this still ends in null.
                 if (!String.IsNullOrWhiteSpace(vol) && !String.IsNullOrWhiteSpace(issue))
                 {
-                    return new System.Tuple<string, string>(vol, issue);
+                    return new Tuple<string, string>(vol, issue);
                 }
                 else
                 {

@@ -166,7 +166,7 @@ namespace WindowsFormsApp1.Models.Urls
                             }
 
                             //标题
-                            IEnumerable<IHtmlElement> pnts = htmlDocument.Find($"h2");
+                            IEnumerable<IHtmlElement> pnts = htmlDocument.Find("h2");
                             yuan.title = pnts.Count() > 0 ? Froms.GetEng(pnts.First().InnerText()) : null;
 
 
@@ -181,7 +181,7 @@ namespace WindowsFormsApp1.Models.Urls
                                 yuan.author3 = Froms.GetEng(a[2].InnerText());
 
                             //摘要
-                            List<IHtmlElement> aabstracts = htmlDocument.Find($"h3").ToList();
+                            List<IHtmlElement> aabstracts = htmlDocument.Find("h3").ToList();
                             if (aabstracts.Count > 0)
                             {
                                 // The abstract is the node directly after the h3 whose text is

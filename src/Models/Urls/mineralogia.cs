@@ -107,7 +107,7 @@ namespace WindowsFormsApp1.Models.Urls
             if (table != null)
             {
                 List<string> sources = GetSources(table);
-                List<Models.Tempory.TitleAuthors> titleAuthors = GettitleAuthors(table);
+                List<TitleAuthors> titleAuthors = GettitleAuthors(table);
                 // A count mismatch means the positional pairing would attach titles to the wrong
                 // links, so no records are produced for that page and it is reported.
                 if (sources.Count == titleAuthors.Count)

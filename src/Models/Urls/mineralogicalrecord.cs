@@ -86,7 +86,7 @@ namespace WindowsFormsApp1.Models.Urls
             for (int i = 0; i < yearUrls.Count; i++)
             {
                 // Hrefs are relative and are joined to the root over https.
-                string yearUrl = string.Format("https://{0}/{1}", rootUrl, yearUrls[i]); ;
+                string yearUrl = string.Format("https://{0}/{1}", rootUrl, yearUrls[i]);
                 ShowProcessEvent(null, new ShowProces
                 {
                     sum = detailList.Count,
@@ -108,7 +108,7 @@ namespace WindowsFormsApp1.Models.Urls
             //*******遍历每期的url地址
             for (int i = 0; i < detailList.Count; i++)
             {
-                string detailUrl = string.Format("https://{0}/{1}", rootUrl, detailList[i]); ;
+                string detailUrl = string.Format("https://{0}/{1}", rootUrl, detailList[i]);
                 var doc = Froms.GetHtmlDocument(detailUrl);
                 if (doc == null)
                 {

@@ -138,7 +138,7 @@ namespace WindowsFormsApp1.Models.Urls
 			string md5;
 			// The hash of the full URL is the duplicate key checked against Form1.allMd5Dic. It is
 			// handed to the host with the record.
-			md5 = md5 = Froms.GetMd5(url);
+			md5 = Froms.GetMd5(url);
 
 			if (Form1.allMd5Dic.Keys.Contains(md5))
 			{
@@ -358,11 +358,11 @@ namespace WindowsFormsApp1.Models.Urls
 			for (int year = 1964; year < 1997; year++)
 			{
 				string u = "https://www.sciencedirect.com/journal/01489062/year/" + year + "/issues";
-				Tempory.sciencedirect_year res = null;
+				sciencedirect_year res = null;
 				try
 				{
 					string result = Froms.GetResult(u);
-					res = JsonConvert.DeserializeObject<Tempory.sciencedirect_year>(result);
+					res = JsonConvert.DeserializeObject<sciencedirect_year>(result);
 				}
 				catch
 				{ }

@@ -71,7 +71,7 @@ namespace WindowsFormsApp1.Models.Urls
 		/// Returns hrefs of items whose class is exactly "toc-item no-access". A failed fetch shows
 		/// a blocking message box and returns null.
 		/// </summary>
-		private System.Collections.Generic.List<string> GetDetailData(string uuu)
+		private List<string> GetDetailData(string uuu)
 		{
 			IHtmlDocument doc = Froms.GetHtmlDocument(uuu);
 			if (doc == null)
@@ -97,7 +97,7 @@ namespace WindowsFormsApp1.Models.Urls
 			return des;
 		}
 
-		private System.Collections.Generic.List<string> GetUrlByVolumn()
+		private List<string> GetUrlByVolumn()
 		{
 			List<string> urls = new List<string>();
 

@@ -82,7 +82,7 @@ namespace WindowsFormsApp1.Models.Urls
 			var cu_node = Froms.GetFirstIHtmlElement(doc.Find("div.groupInfo"));
 			if (cu_node != null)
 			{
-				Tempory.year_issue_vol res = null;
+				year_issue_vol res = null;
 				string yvi = cu_node.InnerText();
 				var res1 = yvi.Split(new[] { "," }, StringSplitOptions.RemoveEmptyEntries).ToList();
 				// The group text must split into exactly three comma parts, and the third,

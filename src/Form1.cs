@@ -223,7 +223,7 @@ namespace WindowsFormsApp1
             if (standardFormat == null)
                 return;
             string data = JsonConvert.SerializeObject(Froms.ToSaveData(standardFormat));
-            string postResult = Froms.PostResult(data, url);
+            Froms.PostResult(data, url);
         }
         public static string js<T>(T o)
         {
@@ -277,14 +277,12 @@ namespace WindowsFormsApp1
             {
                 if (!string.IsNullOrWhiteSpace(succ.md5))
                 {
-                    {
-                        // The hash is recorded only after a confirmed save. It is added in memory
-                        // and also appended, prefixed by "; ", to "<ref_domain>_md5.txt" so later
-                        // runs can skip it.
-                        allMd5Dic.Add(succ.md5,0);
-                        string path = Path.Combine(Vars.allMd5Path, succ.yuan.ref_domain+"_md5.txt");
-                        File.AppendAllText(path,"; "+ succ.md5);//方法二
-                    }
+                    // The hash is recorded only after a confirmed save. It is added in memory
+                    // and also appended, prefixed by "; ", to "<ref_domain>_md5.txt" so later
+                    // runs can skip it.
+                    allMd5Dic.Add(succ.md5,0);
+                    string path = Path.Combine(Vars.allMd5Path, succ.yuan.ref_domain+"_md5.txt");
+                    File.AppendAllText(path,"; "+ succ.md5);//方法二
                 }
             }
         }
@@ -436,7 +434,6 @@ namespace WindowsFormsApp1
                 if (iWebbrower != null)
                 {
                     List<string> hrefs = iWebbrower.GetYearHrefs(web);
-                    hrefs = iWebbrower.GetYearHrefs(web);
                     // Null results write nothing; an empty list writes an empty file.
                     if (hrefs != null)
                         Froms.WriteTxt(iWebbrower.hrefsYearPath, string.Join("\t", hrefs));

@@ -72,7 +72,7 @@ namespace WindowsFormsApp1.Models.Urls
             {
                 for (int i = 0; i < urls.Count; i++)
                 {
-                  List<string> vurls=  GetDetails(urls[i]);
+                    GetDetails(urls[i]);
                 }
             }
 
